@@ -1,0 +1,133 @@
+using System;
+using System.Drawing;
+using System.Collections;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using System.Xml;
+using System.Windows.Forms;
+
+namespace Monitoring_Web_Site
+{
+	public class MessageBoxHistory : System.Web.UI.Page
+	{
+    protected System.Web.UI.WebControls.Label Label1;
+    protected System.Web.UI.WebControls.Image Image3;
+    protected System.Web.UI.WebControls.Label Label2;
+    protected System.Web.UI.WebControls.Label Label35;
+    protected System.Web.UI.WebControls.DropDownList listUsers;
+    protected System.Web.UI.WebControls.Label Label33;
+    protected System.Web.UI.WebControls.DropDownList listUsers2;
+    protected System.Web.UI.WebControls.Image Image4;
+    protected System.Web.UI.WebControls.Label Label4;
+    protected System.Web.UI.WebControls.Label Label5;
+    protected System.Web.UI.WebControls.TextBox Date1;
+    protected System.Web.UI.WebControls.ImageButton Image1;
+    protected System.Web.UI.WebControls.TextBox Time1;
+    protected System.Web.UI.WebControls.Label Label6;
+    protected System.Web.UI.WebControls.TextBox Date2;
+    protected System.Web.UI.WebControls.ImageButton Image2;
+    protected System.Web.UI.WebControls.TextBox Time2;
+    protected System.Web.UI.WebControls.Button btnFilter;
+    protected System.Web.UI.WebControls.GridView gvDetails;
+    protected System.Web.UI.WebControls.XmlDataSource XmlDataSource2;
+    protected AjaxControlToolkit.ToolkitScriptManager ToolkitScriptManager1;
+    protected AjaxControlToolkit.CalendarExtender CalendarExtender1;
+    protected AjaxControlToolkit.MaskedEditExtender MaskedEditExtender1;
+    protected AjaxControlToolkit.CalendarExtender CalendarExtender2;
+    protected AjaxControlToolkit.MaskedEditExtender MaskedEditExtender2;
+
+    protected void Page_Load(object sender, System.EventArgs e)
+    {
+      // Put user code to initialize the page here
+      if (!System.IO.File.Exists(Server.MapPath("ServerChatHistory.xml")))
+      {
+        Response.Redirect("NoData.aspx");
+        return;
+      }
+      if (!IsPostBack)
+      {
+        System.Collections.ArrayList ar = new System.Collections.ArrayList();
+        XmlDocument doc = new XmlDocument();
+        doc.Load(Server.MapPath("ServerChatHistory.xml"));
+        XmlNodeList nick = doc.SelectNodes("History/MessageBoxMessages/*");
+        XmlNode user;
+        foreach (XmlNode node in nick)
+        {
+          user = node.SelectSingleNode("FromUser");
+          ar.Add(user.InnerText);
+        }
+        foreach (XmlNode node in nick)
+        {
+          user = node.SelectSingleNode("ToUser");
+          ar.Add(user.InnerText);
+        }
+        ar.Sort();
+        listUsers.Items.Clear();
+        listUsers2.Items.Clear();
+        foreach (string  name in ar)
+        {
+          if (listUsers.Items.FindByText(name) == null) listUsers.Items.Add(name);
+          if (listUsers2.Items.FindByText(name) == null) listUsers2.Items.Add(name);
+        }
+        Date1.Text = System.DateTime.Now.ToString("yyyy-MM-dd");
+        Date2.Text = System.DateTime.Now.ToString("yyyy-MM-dd");
+        Time1.Text = "00:00";
+        Time2.Text = "23:59";
+      }
+    }
+
+    protected void btnFilter_Click(object sender, System.EventArgs e)
+    {
+      string xPath = "/History/MessageBoxMessages/MessageBox[substring(translate(@Time,'-T:',''),1,14) >= translate(concat({0},'T',{1},':00'),'-T:','')" +
+        " and substring(translate(@Time,'-T:',''),1,14) <= translate(concat({2},'T',{3},':00'),'-T:','') and ((@FromUser={4} and @ToUser={5}) or (@FromUser={5} and @ToUser={4})) ]";
+      XmlDataSource2.XPath = string.Format(xPath, XPathLiteral(Date1.Text), XPathLiteral(Time1.Text), XPathLiteral(Date2.Text), XPathLiteral(Time2.Text), XPathLiteral(listUsers.Text), XPathLiteral(listUsers2.Text));
+    }
+
+    private static string XPathLiteral(string value)
+    {
+      if (value.IndexOf('\'') < 0) return "'" + value + "'";
+      if (value.IndexOf('"') < 0) return "\"" + value + "\"";
+      return "concat('" + value.Replace("'", "',\"'\",'") + "')";
+    }
+
+    protected string GetCustomDateValue(string date)
+    {
+      string result;
+      try
+      {
+        result = System.Convert.ToDateTime(date).ToString("yyyy-MM-dd HH:mm:ss");
+      }
+      catch
+      {
+        result = "-";
+      }
+      return result;
+    }
+
+    protected void gvDetails_RowDataBound(object sender, GridViewRowEventArgs e)
+    {
+      string message;
+      message = e.Row.Cells[2].Text;
+      message = message.Replace("`~", System.Environment.NewLine);
+      RichTextBox test=new RichTextBox();
+
+      try
+      {
+          test.Rtf = message;
+          e.Row.Cells[2].Text = test.Text;  
+      }
+      catch
+      {
+      }
+      if (e.Row.Cells[0].Text == listUsers.Text)
+          e.Row.BackColor = Color.LightGoldenrodYellow;
+      else
+          if (e.Row.Cells[0].Text == listUsers2.Text)
+              e.Row.BackColor = Color.PaleGoldenrod;
+    }
+	}
+}
