@@ -9,6 +9,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Web;
 using System.Web.Caching;
 
@@ -134,7 +135,7 @@ namespace BetterImageProcessor
 		/// The size of an image shrunk to fit inside maxWidth and maxHeight (0 for no limit),
 		/// keeping its proportions; an image that fits already keeps its size.
 		/// </summary>
-		internal static Size FitInside(int width, int height, int maxWidth, int maxHeight)
+		private static Size FitInside(int width, int height, int maxWidth, int maxHeight)
 		{
 			double scale = 1;
 			if (maxWidth > 0 && width > maxWidth)
@@ -160,7 +161,6 @@ namespace BetterImageProcessor
 				try
 				{
 					using (Graphics graphics = Graphics.FromImage(bitmap))
-					using (ImageAttributes attributes = new ImageAttributes())
 					{
 						switch (ToInt(settings["rq"], (int)ResizeQuality.Medium))
 						{
@@ -176,8 +176,10 @@ namespace BetterImageProcessor
 								graphics.InterpolationMode = InterpolationMode.Bilinear;
 								break;
 						}
-						attributes.SetColorMatrix(new ColorMatrix(ColourMatrix(settings)));
-						graphics.DrawImage(source, new Rectangle(Point.Empty, size), 0, 0, source.Width, source.Height, GraphicsUnit.Pixel, attributes);
+						graphics.DrawImage(source, new Rectangle(Point.Empty, size), 0, 0, source.Width, source.Height, GraphicsUnit.Pixel);
+						float[][] matrix = ColourMatrix(settings);
+						if (matrix != null)
+							ApplyColourMatrix(bitmap, matrix);
 
 						string copyright = settings["ct"];
 						if (!String.IsNullOrEmpty(copyright))
@@ -227,29 +229,56 @@ namespace BetterImageProcessor
 
 		/// <summary>
 		/// The colour matrix for g (grayscale), s (sepia), n (negative), c (contrast, 1 unchanged)
-		/// and b (brightness, 0 unchanged), applied in that order.
+		/// and b (brightness, 0 unchanged), applied in that order; null where none is set.
 		/// </summary>
 		private static float[][] ColourMatrix(System.Collections.Specialized.NameValueCollection settings)
 		{
-			float[][] matrix = Identity();
+			float[][] matrix = null;
 			if (IsTrue(settings["g"]))
-				matrix = Multiply(matrix, Mix(new float[] { 0.299f, 0.587f, 0.114f }, new float[] { 0.299f, 0.587f, 0.114f }, new float[] { 0.299f, 0.587f, 0.114f }));
+				matrix = Then(matrix, Mix(new float[] { 0.299f, 0.587f, 0.114f }, new float[] { 0.299f, 0.587f, 0.114f }, new float[] { 0.299f, 0.587f, 0.114f }));
 			if (IsTrue(settings["s"]))
-				matrix = Multiply(matrix, Mix(new float[] { 0.393f, 0.769f, 0.189f }, new float[] { 0.349f, 0.686f, 0.168f }, new float[] { 0.272f, 0.534f, 0.131f }));
+				matrix = Then(matrix, Mix(new float[] { 0.393f, 0.769f, 0.189f }, new float[] { 0.349f, 0.686f, 0.168f }, new float[] { 0.272f, 0.534f, 0.131f }));
 			if (IsTrue(settings["n"]))
-				matrix = Multiply(matrix, Scale(-1, 1));
+				matrix = Then(matrix, Scale(-1, 1));
 			float contrast = ToFloat(settings["c"], 1);
 			if (contrast != 1)
-				matrix = Multiply(matrix, Scale(contrast, 0.5f * (1 - contrast)));
+				matrix = Then(matrix, Scale(contrast, 0.5f * (1 - contrast)));
 			float brightness = ToFloat(settings["b"], 0);
 			if (brightness != 0)
-				matrix = Multiply(matrix, Scale(1, brightness));
+				matrix = Then(matrix, Scale(1, brightness));
 			return matrix;
 		}
 
-		private static float[][] Identity()
+		/// <summary>
+		/// Applies a colour matrix to red, green and blue of every pixel, clamping each result to
+		/// 0..255; libgdiplus's ImageAttributes lets results below 0 wrap around.
+		/// </summary>
+		private static void ApplyColourMatrix(Bitmap bitmap, float[][] matrix)
 		{
-			return Scale(1, 0);
+			Rectangle all = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
+			BitmapData data = bitmap.LockBits(all, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+			int[] row = new int[bitmap.Width];
+			float[] colour = new float[3];
+			for (int y = 0; y < bitmap.Height; y++)
+			{
+				IntPtr line = IntPtr.Add(data.Scan0, y * data.Stride);
+				Marshal.Copy(line, row, 0, row.Length);
+				for (int x = 0; x < row.Length; x++)
+				{
+					colour[0] = (row[x] >> 16) & 0xff;
+					colour[1] = (row[x] >> 8) & 0xff;
+					colour[2] = row[x] & 0xff;
+					int result = row[x] & unchecked((int)0xff000000);
+					for (int channel = 0; channel < 3; channel++)
+					{
+						float value = colour[0] * matrix[0][channel] + colour[1] * matrix[1][channel] + colour[2] * matrix[2][channel] + 255 * matrix[4][channel];
+						result |= (int)Math.Max(0, Math.Min(255, Math.Round(value))) << (16 - 8 * channel);
+					}
+					row[x] = result;
+				}
+				Marshal.Copy(row, 0, line, row.Length);
+			}
+			bitmap.UnlockBits(data);
 		}
 
 		/// <summary>
@@ -275,12 +304,17 @@ namespace BetterImageProcessor
 		/// </summary>
 		private static float[][] Mix(float[] red, float[] green, float[] blue)
 		{
-			float[][] matrix = Identity();
+			float[][] matrix = Scale(1, 0);
 			float[][] weights = { red, green, blue };
 			for (int target = 0; target < 3; target++)
 				for (int from = 0; from < 3; from++)
 					matrix[from][target] = weights[target][from];
 			return matrix;
+		}
+
+		private static float[][] Then(float[][] matrix, float[][] next)
+		{
+			return matrix == null ? next : Multiply(matrix, next);
 		}
 
 		private static float[][] Multiply(float[][] a, float[][] b)
