@@ -144,8 +144,7 @@ namespace Monitoring_Web_Site
       dtTable.Columns.Add("ActivityTime", typeof(System.TimeSpan));
 
       System.String applicationPath;
-      XmlNode nd = xmlDoc.SelectSingleNode(XmlDataSource1.XPath);
-      while (nd != null)
+      foreach (XmlNode nd in xmlDoc.SelectNodes(XmlDataSource1.XPath))
       {
         applicationPath = System.IO.Path.GetFileName(nd.Attributes["ApplicationPath"].Value);
         if (applicationPath !="" & nd.Attributes["FinishTime"].Value != "")
@@ -179,7 +178,6 @@ namespace Monitoring_Web_Site
             }
           }
         }
-        nd = nd.NextSibling;
       }
       return dsSource;
     }
@@ -286,8 +284,7 @@ namespace Monitoring_Web_Site
       dtTable.Columns.Add("ActivityTime", typeof(System.TimeSpan));
 
       System.String Nick;
-      XmlNode nd = xmlDoc.SelectSingleNode(XmlDataSource1.XPath);
-      while (nd != null)
+      foreach (XmlNode nd in xmlDoc.SelectNodes(XmlDataSource1.XPath))
       {
         Nick = nd.Attributes["Nick"].Value;
         if (Nick !="")
@@ -310,7 +307,6 @@ namespace Monitoring_Web_Site
             }
           }
         }
-        nd = nd.NextSibling;
       }
       return dsSource;
     } 

@@ -49,6 +49,10 @@ namespace WebChart
         public ChartTitle ChartTitle = new ChartTitle();
         public List<StackedColumnChart> Charts = new List<StackedColumnChart>();
 
+        public ChartControl() : base(HtmlTextWriterTag.Div)
+        {
+        }
+
         // The real control draws its picture here; this one renders the figures as they stand.
         public void RedrawChart()
         {
