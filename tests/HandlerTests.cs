@@ -110,6 +110,13 @@ namespace Tests
         }
 
         [Fact]
+        public void ImageLinkPassesItsTitleToOpenImageAsAStringLiteral()
+        {
+            string onclick = Site.Attribute(Regex.Match(page, "<a id=\"lnkImage\"[^>]*>").Value, "onclick");
+            Assert.Equal("return openImage(this.href,'Sample\\u0027s image',true,true,0,0);", onclick);
+        }
+
+        [Fact]
         public void ImagesShrinkInsideTheirLimitsKeepingProportions()
         {
             // Width alone, height alone, both (height binds), and limits larger than the image.

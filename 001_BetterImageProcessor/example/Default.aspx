@@ -25,7 +25,7 @@
     <bip:BetterImageButton ID="btnImage" runat="server" ImageUrl="~/sample.png" MaxWidth="40" Negative="true" />
 
     <h2>ImageLink</h2>
-    <bip:ImageLink ID="lnkImage" runat="server" NavigateUrl="~/sample.png" Text="Open the sample image" WindowTitle="Sample" />
+    <bip:ImageLink ID="lnkImage" runat="server" NavigateUrl="~/sample.png" Text="Open the sample image" WindowTitle="Sample's image" />
 
     <h2>BetterImageLink</h2>
     <bip:BetterImageLink ID="lnkBetterImage" runat="server" ImageUrl="~/sample.png" ThumbWidth="40" MaxWidth="320" MaxHeight="240" Grayscale="true" WindowTitle="Enlarged" AutoClose="false" />

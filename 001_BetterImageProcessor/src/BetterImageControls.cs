@@ -820,14 +820,14 @@ namespace BetterImageProcessor
 		{
 			base.AddAttributesToRender(writer);
 			string val = "return openImage(this.href,'" + 
-				WindowTitle + "'," +
+				HttpUtility.JavaScriptStringEncode(WindowTitle) + "'," +
 				(AutoClose ? "true," : "false,") +
 				(AutoCenter ? "true," : "false,") +
 				Left + "," +
 				Top + 
 				");";
 			
-			writer.AddAttribute(HtmlTextWriterAttribute.Onclick, val, false);
+			writer.AddAttribute(HtmlTextWriterAttribute.Onclick, val, true);
 		}
 
 		
