@@ -33,7 +33,7 @@ namespace Monitoring_Web_Site
                 chanels.Clear();
                 foreach (XmlNode node in nodes)
                 {
-                    XmlNode channelNode = node.SelectSingleNode("ChannelName");
+                    XmlNode channelNode = node.SelectSingleNode("@ChannelName");
                     chanels.Add(channelNode.InnerText);
                 }
 

@@ -53,7 +53,7 @@ namespace Monitoring_Web_Site
         XmlNode user;
         foreach (XmlNode node in nick)
         {
-          user = node.SelectSingleNode("Nick");
+          user = node.SelectSingleNode("@Nick");
           ar.Add(user.InnerText);
         }
         ar.Sort();

@@ -57,12 +57,12 @@ namespace Monitoring_Web_Site
         XmlNode user;
         foreach (XmlNode node in nick)
         {
-          user = node.SelectSingleNode("FromUser");
+          user = node.SelectSingleNode("@FromUser");
           ar.Add(user.InnerText);
         }
         foreach (XmlNode node in nick)
         {
-          user = node.SelectSingleNode("ToUser");
+          user = node.SelectSingleNode("@ToUser");
           ar.Add(user.InnerText);
         }
         ar.Sort();
