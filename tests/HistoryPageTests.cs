@@ -56,9 +56,11 @@ namespace Tests
             filter["listUsers"] = "bob";
             filter["listUsers2"] = "alice";
             List<string[]> rows = Site.Rows(site.Filter("HistoryMessage.aspx", filter), "gvDetails");
-            Assert.Equal(2, rows.Count);
+            Assert.Equal(3, rows.Count);
             Assert.Equal(new[] { "alice", "2026-12-01 10:20:00", "Please send me the report by noon." }, rows[0]);
             Assert.Equal(new[] { "bob", "2026-12-01 11:05:00", "Sent, see your inbox." }, rows[1]);
+            // RTF's escapes \'e9 and \'3c: the plain text, HTML-encoded.
+            Assert.Equal("Caf&#233; at one? Budget &lt; 40.", rows[2][2]);
         }
 
         [Fact]

@@ -117,12 +117,13 @@ namespace Monitoring_Web_Site
 
       try
       {
-          test.Rtf = message;
-          e.Row.Cells[2].Text = test.Text;  
+          test.Rtf = HttpUtility.HtmlDecode(message);
+          e.Row.Cells[2].Text = HttpUtility.HtmlEncode(test.Text);  
       }
       catch
       {
       }
+      test.Dispose();
       if (e.Row.Cells[0].Text == listUsers.Text)
           e.Row.BackColor = Color.LightGoldenrodYellow;
       else
