@@ -156,11 +156,12 @@ namespace Monitoring_Web_Site
             System.Data.DataRow dataRow = dsSource.Tables[0].NewRow();
             dataRow["ApplicationPath"] = applicationPath;
             dataRow["SummaryTime"] = timeSummary;
+            dataRow["ActivityTime"] = System.TimeSpan.Zero;
             if (nd.Attributes["ActivityTime"].Value != "")
             {
               dataRow["ActivityTime"] = nd.Attributes["ActivityTime"].Value;
-              dsSource.Tables[0].Rows.Add(dataRow);
             }
+            dsSource.Tables[0].Rows.Add(dataRow);
           }
           else
           {
