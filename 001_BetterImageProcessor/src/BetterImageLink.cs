@@ -366,8 +366,8 @@ namespace BetterImageProcessor
 					Grayscale ||
 					LeechProtect ||
 					EncryptSrc ||
-					((Copyright.Length != 0)) ||
-					((SaveName.Length != 0)) ||
+					Copyright.Length != 0 ||
+					SaveName.Length != 0 ||
 					Negative ||
 					Sepia ||
 					Quantize ||
