@@ -52,9 +52,9 @@ namespace Monitoring_Web_Site
         System.Collections.ArrayList ar = new System.Collections.ArrayList();
         XmlDocument doc = new XmlDocument();
         doc.Load(Server.MapPath(".") + @"\Monitoring\Monitoring.Xml");
-        XmlNodeList nick = doc.SelectNodes("ClientMonitoring/*");
+        XmlNodeList nodes = doc.SelectNodes("ClientMonitoring/*");
         XmlNode user;
-        foreach (XmlNode node in nick)
+        foreach (XmlNode node in nodes)
         {
           user = node.SelectSingleNode("@Nick");
           ar.Add(user.InnerText);

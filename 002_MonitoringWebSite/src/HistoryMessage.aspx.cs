@@ -53,14 +53,14 @@ namespace Monitoring_Web_Site
         System.Collections.ArrayList ar = new System.Collections.ArrayList();
         XmlDocument doc = new XmlDocument();
         doc.Load(Server.MapPath("ServerChatHistory.xml"));
-        XmlNodeList nick = doc.SelectNodes("History/MessageBoxMessages/*");
+        XmlNodeList nodes = doc.SelectNodes("History/MessageBoxMessages/*");
         XmlNode user;
-        foreach (XmlNode node in nick)
+        foreach (XmlNode node in nodes)
         {
           user = node.SelectSingleNode("@FromUser");
           ar.Add(user.InnerText);
         }
-        foreach (XmlNode node in nick)
+        foreach (XmlNode node in nodes)
         {
           user = node.SelectSingleNode("@ToUser");
           ar.Add(user.InnerText);
@@ -113,17 +113,17 @@ namespace Monitoring_Web_Site
       string message;
       message = e.Row.Cells[2].Text;
       message = message.Replace("`~", System.Environment.NewLine);
-      RichTextBox test=new RichTextBox();
+      RichTextBox richTextBox=new RichTextBox();
 
       try
       {
-          test.Rtf = HttpUtility.HtmlDecode(message);
-          e.Row.Cells[2].Text = HttpUtility.HtmlEncode(test.Text);  
+          richTextBox.Rtf = HttpUtility.HtmlDecode(message);
+          e.Row.Cells[2].Text = HttpUtility.HtmlEncode(richTextBox.Text);  
       }
       catch
       {
       }
-      test.Dispose();
+      richTextBox.Dispose();
       if (e.Row.Cells[0].Text == listUsers.Text)
           e.Row.BackColor = Color.LightGoldenrodYellow;
       else

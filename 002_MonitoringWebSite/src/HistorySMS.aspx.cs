@@ -49,9 +49,9 @@ namespace Monitoring_Web_Site
         System.Collections.ArrayList ar = new System.Collections.ArrayList();
         XmlDocument doc = new XmlDocument();
         doc.Load(Server.MapPath("ServerChatHistory.xml"));
-        XmlNodeList nick = doc.SelectNodes("History/SMSMessages/*");
+        XmlNodeList nodes = doc.SelectNodes("History/SMSMessages/*");
         XmlNode user;
-        foreach (XmlNode node in nick)
+        foreach (XmlNode node in nodes)
         {
           user = node.SelectSingleNode("@FromUser");
           ar.Add(user.InnerText);
