@@ -99,13 +99,11 @@ namespace Monitoring_Web_Site
       WebChart.StackedColumnChart chartSummary = new StackedColumnChart();
       WebChart.StackedColumnChart chartActivity = new StackedColumnChart();
       // Set point options
-      Color grad = Color.FromArgb(50, Color.Yellow);
-      chartSummary.Fill.Color = grad;
+      chartSummary.Fill.Color = Color.FromArgb(50, Color.Yellow);
       chartSummary.Shadow.Visible = true;
       chartSummary.Legend = "Total application running time";
       
-      Color grad2 = Color.FromArgb(50, Color.Red);
-      chartActivity.Fill.Color = grad2;
+      chartActivity.Fill.Color = Color.FromArgb(50, Color.Red);
       chartActivity.Shadow.Visible = true;
       chartActivity.MaxColumnWidth = 15;
       chartActivity.Legend = "Activity in application";
@@ -116,7 +114,7 @@ namespace Monitoring_Web_Site
       int i;
 
       i = ds.Tables[0].Rows.Count/20 + 1;
-      ChartControl2.Width = Convert.ToInt32(815*i);
+      ChartControl2.Width = 815*i;
 
       foreach (System.Data.DataRow row in ds.Tables[0].Rows)
       {
@@ -249,8 +247,7 @@ namespace Monitoring_Web_Site
       WebChart.StackedColumnChart chartActivity = new StackedColumnChart();
       // Set point options
       
-      Color grad2 = Color.FromArgb(50, Color.Yellow);
-      chartActivity.Fill.Color = grad2;
+      chartActivity.Fill.Color = Color.FromArgb(50, Color.Yellow);
       chartActivity.Shadow.Visible = true;
       chartActivity.MaxColumnWidth = 15;
       chartActivity.Legend = "Activity time";
@@ -261,7 +258,7 @@ namespace Monitoring_Web_Site
       int i;
 
       i = ds.Tables[0].Rows.Count/20 + 1;
-      ChartControl2.Width = Convert.ToInt32(815*i);
+      ChartControl2.Width = 815*i;
 
       foreach (System.Data.DataRow row in ds.Tables[0].Rows)
       {
